@@ -201,6 +201,7 @@ public class EnemyLauncher : Enemy
     void Possessed_Enter()
     {
         col.enabled = false;
+        kimoT = ServiceLocator.Resolve<KimoController>().transform;
     }
 
     void Possessed_Update()
@@ -223,8 +224,7 @@ public class EnemyLauncher : Enemy
         }
         else
         {
-            // Requires a player transform from an earlier lock-on. Within 1 unit the player is
-            // frozen at the turret centre.
+            // Within 1 unit the player is frozen at the turret centre.
             if (Vector2.Distance(startingPosition, kimoT.position) < 1f)
             {
                 kimoT.GetComponent<KimoController>().Freeze(true);
@@ -241,6 +241,7 @@ public class EnemyLauncher : Enemy
 
     void Possessed_Exit()
     {
+        if (eatKimo) kimoT.GetComponent<KimoController>().Freeze(false);
         eatKimo = false;
     }
 

@@ -113,21 +113,27 @@ public class WispyEnemyTests
     }
 
     [Fact]
-    public void ThePossessedLauncherSwallowsKimoAndThrowsHimAlongItsHead()
+    public void ThePossessedLauncherSwallowsKimoThrowsHimAlongItsHeadAndLetsHimGoWhenReleased()
     {
-        var run = At(96);
+        var run = At(108);
+        Hold(run, "leftArrow", 0.5f);
         Possess<EnemyLauncher>(run);
-        InputHost.Press("d");
+        InputHost.Press("a");
         run.Wait(() => Kimo.currentState == KimoController.KimoState.None);
-        InputHost.Release("d");
+        InputHost.Release("a");
         float swallowed = Time.realtimeSinceStartup;
         Assert.Equal(new Vector3(100, 0.7f, 0), Kimo.transform.position);
-        Hold(run, "rightArrow", 0.3f);
+        Hold(run, "leftArrow", 0.3f);
         run.Wait(() => Kimo.transform.position.y > 1);
         Assert.InRange(Time.realtimeSinceStartup - swallowed, 3, 3.1f);
         run.For(0.3f);
         Assert.InRange(Kimo.transform.position.x, 99.5f, 100.5f);
         Assert.True(Kimo.transform.position.y > 4);
+
+        run.Wait(() => Kimo.currentState == KimoController.KimoState.None);
+        int before = run.lines.Count;
+        Hold(run, "e", 0.1f);
+        Assert.EndsWith("Kimo: Normal", run.lines.Skip(before).First(l => l.Contains("Kimo: ")));
     }
 
     [Fact]
