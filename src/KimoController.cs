@@ -188,6 +188,8 @@ public class KimoController : MonoBehaviour, IBulletHittable {
         inputAction.KimoController.Jump.performed += ctx => {
             float value = ctx.ReadValue<float>();
             input.jumpPress = value > 0.5f;
+            if (input.jumpPress)
+                physics.collisions.jumpPressTime = Time.time;
             input.jumpRelease = value < 0.5f;
         };
         inputAction.KimoController.Attack.performed += ctx => input.attack = true;
@@ -303,8 +305,8 @@ public class KimoController : MonoBehaviour, IBulletHittable {
         if (physics.collisions.isGrounded) {
             if (!physics.collisions.isGroundedPrev) {
                 sound.PlaySFX("kimo_land", transform.position, 2);
-                // Jump buffering: a jump pressed up to 0.2 s before landing is replayed as a fresh
-                // press. Example: pressed at 3.85, grounded at 4.0, and 3.85 >= 3.8, so the jump
+                // Jump buffering: a jump pressed up to 0.2 s before landing is replayed on
+                // landing. Example: pressed at 3.85, grounded at 4.0, and 3.85 >= 3.8, so the jump
                 // fires on landing.
                 if (physics.collisions.jumpPressTime >= physics.collisions.groundedTime - 0.2f) {
                     input.jumpPress = true;
@@ -385,7 +387,6 @@ public class KimoController : MonoBehaviour, IBulletHittable {
 
 
         if (input.jumpPress) {
-            physics.collisions.jumpPressTime = Time.time;
             if (physics.collisions.isGrounded) {
                     Jump(new Vector2(physics.velocity.x, jumpForce));
             } else if (physics.collisions.isTouchLeft && ability.wallJump) {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using Xunit;
@@ -131,5 +132,10 @@ public class KimoTests
         var run = At(56, 6);
         InputHost.Press("space");
         Assert.InRange(HighestY(run, 1), 7.1f, 7.35f);
+
+        run = Run.At("level 2", 148, 1, "1 press d", "1.85 release d", "3 tap space").Until(3);
+        int before = run.lines.Count;
+        run.For(3);
+        Assert.InRange(run.lines.Skip(before).Count(l => l.Contains("sound: kimo_jump")), 1, 2);
     }
 }
