@@ -86,7 +86,7 @@ public class MainMenu : MonoBehaviour
         busy = true;
         ev.SetSelectedGameObject(null);
         // remove active highlight on buttons
-        foreach (var item in submenus[submenuID].GetComponentsInChildren<CustomButton>())
+        foreach (var item in submenus[submenuID].GetComponentsInChildren<CustomButton>(true))
         {
             item.OnDeselected();
         }

@@ -38,6 +38,7 @@ public class MenuTests
         var slots = menu.submenus[1].GetComponentsInChildren<SavePanel>();
         Assert.Equal(3, slots.Length);
         Assert.True(slots[0].selectedMarker.activeSelf);
+        Assert.Equal(0.7f, slots[2].canvasGroup.alpha);
         run.Until(4.5f);
         Assert.True(menu.submenus[0].activeSelf);
         Assert.False(menu.submenus[1].activeSelf);
