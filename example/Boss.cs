@@ -53,8 +53,8 @@ public partial class Scenes
         SpearPlatforms(sets[2], new Vector2(-122, 109), new Vector2(-128, 112));
         var zone = Make.Obj("Mushroom Zone", sets[2].transform, -121, 112).Add<ReactivePlatformManager>().gameObject;
         boss.reactivePlatformCol = zone.Box(8, 8, true);
-        Mushroom("Arena Mushroom 1", -119, 111, true);
-        Mushroom("Arena Mushroom 2", -117, 114, false);
+        Mushroom("Arena Mushroom 1", 2, -1, true);
+        Mushroom("Arena Mushroom 2", 4, 2, false);
 
         boss.blockerRight = Slide(arena, "Blocker Right", -115, 109, -115, 121, 1, 10);
         boss.bossPlatformDefeat = Make.Obj("Defeat Platforms", arena).Add<MoverCollection>();
@@ -99,8 +99,8 @@ public partial class Scenes
         // The higher platform of each set holds the switch that throws the spear.
         void SpearPlatforms(GameObject set, Vector2 low, Vector2 high)
         {
-            Slide(set.transform, set.name + " Low", low.x, low.y, -176, low.y);
-            var top = Slide(set.transform, set.name + " High", high.x, high.y, -176, high.y);
+            Slide(set.transform, set.name + " Low", low.x, low.y, -190, low.y);
+            var top = Slide(set.transform, set.name + " High", high.x, high.y, -190, high.y);
             var button = Make.Obj(set.name + " Switch", top.transform, 0, 1.5f).Layer("Interactive");
             button.Box(1, 1, true);
             button.Add<SwitchSimple>(s =>

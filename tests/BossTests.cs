@@ -144,7 +144,12 @@ public class BossTests
             var high = Run.Named("Spear Platforms " + (phase + 1) + " High").transform;
             run.Wait(() => Mathf.Abs(high.position.x - highX[phase]) < 0.01f, 4);
             Assert.Equal(boss.boundFar.distance, cam.targetBound.distance);
-            if (phase == 2) run.Wait(() => boss.reactivePlatformCol.enabled && Run.Named("Arena Mushroom 1").GetComponent<Collider2D>().enabled, 3);
+            if (phase == 2)
+            {
+                var mushroom = Run.Named("Arena Mushroom 1");
+                run.Wait(() => boss.reactivePlatformCol.enabled && mushroom.GetComponent<Collider2D>().enabled, 3);
+                Assert.Equal(new Vector2(-119, 111), (Vector2)mushroom.transform.position);
+            }
             WorkSwitch(run, high.GetChild(0));
             run.Wait(() => boss.currentState == State.GetHitBySpear, 4);
             InputHost.Release("e");
@@ -172,6 +177,14 @@ public class BossTests
         Assert.Equal(2, run.lines.Count(l => l.Contains("scene loaded")));
         Assert.Null(Boss);
         Assert.Equal(new Vector2(-166, 108), (Vector2)Run.Named("Defeat Step 1").transform.position);
+    }
+
+    [Fact]
+    public void TheSpearSwitchesWaitOutOfWispysReachUntilTheBossFaints()
+    {
+        var run = new Run("level 2", "1 press d", "5.8 release d", "7 press a", "16.2 release a", "16.3 press leftArrow", "16.3 press upArrow",
+            "17.0 release upArrow", "17.3 release leftArrow", "17.4 press e", "20.5 release e").Until(21);
+        Assert.False(run.Has("hit by spear"));
     }
 
     [Fact]
