@@ -32,16 +32,18 @@ public static class HelpersExample
         text.FadeIn(Color.clear, Color.white, 1, 0.5f);
         Frames(0.5f);
         Print("Image.FadeIn(red, 1 s) at 0.5 s", image.color);
-        Print("Text.FadeIn(clear, white, 1 s, delay 0.5 s) at 0.5 s", text.color);
         image.FadeOut(0.5f, 0);
         Frames(0.6f);
+        Print("Text.FadeIn(clear, white, 1 s, delay 0.5 s) at 1.1 s", text.color);
         Print("Image.FadeOut(0.5 s) at 0.6 s: active", image.gameObject.activeSelf);
         image.FadeIn(Color.black, Color.cyan, 1, 0);
         Utilities.TweenAlphaText(text, 0.2f, 0.5f);
         Frames(1);
         Print("Image.FadeIn(black, cyan, 1 s) at 1 s", image.color);
         Print("TweenAlphaText(0.2, 0.5 s)", text.color.a);
-        Print("TweenAlphaImage(0, 1 s) is playing", Utilities.TweenAlphaImage(image, 0, 1).IsPlaying());
+        Utilities.TweenAlphaImage(image, 0, 1);
+        Frames(1);
+        Print("TweenAlphaImage(0, 1 s) at 1 s: alpha", image.color.a);
 
         Print("red IsEqualTo (1, 0, 0, 1)", Color.red.IsEqualTo(new Color(0.1f * 10, 0, 0, 1)));
         Print("red IsEqualTo (1, 0, 0, 0.99)", Color.red.IsEqualTo(new Color(1, 0, 0, 0.99f)));

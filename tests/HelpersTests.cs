@@ -14,10 +14,11 @@ public class HelpersTests
         string Result(string call) => lines.Single(l => l.Contains("helpers: " + call)).Split(" -> ")[1];
         Assert.Equal("0.50", Result("Invoke(0.5 s)"));
         Assert.Equal("RGBA(0.750, 0.000, 0.000, 0.750)", Result("Image.FadeIn(red"));
-        Assert.Equal("RGBA(0.000, 0.000, 0.000, 0.000)", Result("Text.FadeIn"));
+        Assert.Equal("RGBA(0.840, 0.840, 0.840, 0.840)", Result("Text.FadeIn"));
         Assert.Equal("False", Result("Image.FadeOut"));
         Assert.Equal("RGBA(0.000, 1.000, 1.000, 1.000)", Result("Image.FadeIn(black"));
         Assert.InRange(float.Parse(Result("TweenAlphaText")), 0.19f, 0.21f);
+        Assert.Equal("0", Result("TweenAlphaImage"));
         Assert.Equal(new[] { "True", "False" }, new[] { Result("red IsEqualTo (1, 0, 0, 1)"), Result("red IsEqualTo (1, 0, 0, 0.99)") });
         Assert.InRange(float.Parse(Result("FlashSprite")), 0.75f, 0.8f);
         Assert.Equal("0.50, 0.50", Result("FadeOutRecursively"));
