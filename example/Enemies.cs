@@ -38,7 +38,7 @@ public partial class Scenes
         });
         Possessable(flyer.GetComponent<Enemy>(), 0.8f);
 
-        var launcher = Body(root, "Launcher", 100, 0.7f, 1.4f, 1.4f);
+        var launcher = Body(root, "Launcher", 100, 1.5f, 1.4f, 1.4f);
         var head = Make.Obj("Launcher Head", launcher.transform.GetChild(0)).transform;
         launcher.Add<EnemyLauncher>(l =>
         {
@@ -54,9 +54,9 @@ public partial class Scenes
         });
         Possessable(launcher.GetComponent<Enemy>(), 1.2f);
 
-        var gate = Ground(root, "Gate", 118, 4.5f, 1, 3).Add<Mover>(m =>
+        var gate = Ground(root, "Switch Gate", 118, 4.5f, 1, 3).Add<Mover>(m =>
         {
-            m.startPos = Make.Obj("Gate Closed", root, 118, 1.5f).transform;
+            m.startPos = Make.Obj("Switch Gate Closed", root, 118, 1.5f).transform;
             m.duration = 1;
         });
         var simple = Switch<SwitchSimple>(root, "Gate Switch", 114, s =>

@@ -84,7 +84,7 @@ public partial class Scenes
     {
         level.data.Assign();
         level.checkpoints.Assign();
-        level.portals.portals = level.root.GetComponentsInChildren<Portal>().ToList();
+        ExampleRun.Inspector(level.portals.gameObject, "Assign Portal");
     }
 
     HUD LevelHud()
@@ -191,7 +191,9 @@ public partial class Scenes
 
     WispyController Wispy()
     {
-        var go = Make.Obj("Wispy");
+        var go = Make.Obj("Wispy").Layer("Ignore Raycast");
+        go.Box(0.5f, 0.5f, true);
+        go.Add<Rigidbody2D>(r => r.bodyType = RigidbodyType2D.Kinematic);
         Spawner(go, "hit");
         return go.Add<WispyController>(w =>
         {

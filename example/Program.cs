@@ -140,6 +140,12 @@ public class ExampleRun
     {
         var target = EngineHost.SceneObjects().FirstOrDefault(g => g.name == objectName)
             ?? throw new ArgumentException("no object " + objectName);
+        EngineHost.Log($"menu {objectName}: {commandName}");
+        Inspector(target, commandName);
+    }
+
+    public static void Inspector(GameObject target, string commandName)
+    {
         const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
         foreach (var component in target.GetComponents<MonoBehaviour>())
         {
@@ -147,11 +153,10 @@ public class ExampleRun
                 m.GetCustomAttributes<ContextMenu>().Any(a => a.menuItem == commandName)
                 || (m.IsDefined(typeof(ButtonAttribute)) && m.Name == commandName));
             if (method == null) continue;
-            EngineHost.Log($"menu {objectName}: {commandName}");
             method.Invoke(component, null);
             return;
         }
-        throw new ArgumentException($"no command {commandName} on {objectName}");
+        throw new ArgumentException($"no command {commandName} on {target.name}");
     }
 
     void Status()

@@ -183,7 +183,7 @@ public class DialogueCameraTests
         try
         {
             var run = Level2(250, "1 press 5", "2 release 5", "2.5 tap f9", "3 menu \"Game Manager\" Pause",
-                "4 menu \"Game Manager\" Pause", "5 menu \"Game Manager\" \"Save Data\"", "5 menu \"Level Data Manager\" \"Assign Data\"");
+                "4 menu \"Game Manager\" Pause", "5 menu \"Game Manager\" \"Save Data\"", "5 menu \"Level Data Manager\" \"Assign Data\"", "5 menu Gate Move");
             run.Until(1.5f);
             Assert.Equal(250, Kimo.transform.position.x);
             Assert.Equal(0.2f, Time.timeScale);
@@ -200,6 +200,7 @@ public class DialogueCameraTests
             run.Until(5.1f);
             Assert.True(System.IO.File.Exists(run.save + "/gamedata01.json"));
             Assert.True(run.Has("menu Level Data Manager: Assign Data"));
+            Assert.True(Run.Named("Gate Top").transform.position.y > 3.8f);
         }
         finally
         {

@@ -122,15 +122,18 @@ public class WispyEnemyTests
         run.Wait(() => Kimo.currentState == KimoController.KimoState.None);
         InputHost.Release("a");
         float swallowed = Time.realtimeSinceStartup;
-        Assert.Equal(new Vector3(100, 0.7f, 0), Kimo.transform.position);
-        Hold(run, "leftArrow", 0.3f);
-        run.Wait(() => Kimo.transform.position.y > 1);
+        Assert.Equal(new Vector3(100, 1.5f, 0), Kimo.transform.position);
+        Hold(run, "leftArrow", 0.1f);
+        run.Wait(() => Kimo.currentState != KimoController.KimoState.None);
         Assert.InRange(Time.realtimeSinceStartup - swallowed, 3, 3.1f);
-        run.For(0.3f);
-        Assert.InRange(Kimo.transform.position.x, 99.5f, 100.5f);
-        Assert.True(Kimo.transform.position.y > 4);
+        run.For(0.2f);
+        Assert.True(Kimo.transform.position.y > 2.3f);
+        run.For(0.6f);
+        Assert.InRange(Kimo.transform.position.x, 107.5f, 109.5f);
 
+        InputHost.Press("a");
         run.Wait(() => Kimo.currentState == KimoController.KimoState.None);
+        InputHost.Release("a");
         int before = run.lines.Count;
         Hold(run, "e", 0.1f);
         Assert.EndsWith("Kimo: Normal", run.lines.Skip(before).First(l => l.Contains("Kimo: ")));
@@ -141,10 +144,11 @@ public class WispyEnemyTests
     {
         var run = At(112);
         var gateSwitch = Run.Find<SwitchSimple>();
-        var gate = Run.Named("Gate").transform;
+        var gate = Run.Named("Switch Gate").transform;
         Assert.Equal(1.5f, gate.position.y);
         InputHost.Press("e");
         run.Wait(() => gateSwitch.timer > 0.5f);
+        Assert.Equal("hover", gateSwitch.switchAnimator.currentState);
         InputHost.Release("e");
         run.For(0.5f);
         Assert.InRange(gateSwitch.timer, 0.5f, 0.6f);

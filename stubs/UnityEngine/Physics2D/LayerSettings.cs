@@ -12,7 +12,8 @@ namespace UnityEngine
 
         internal static readonly string[,] ignoredCollisions =
         {
-            { "Player", "Player" }, { "Enemy", "Enemy" }, { "Enemy", "Interactive" }
+            { "Player", "Player" }, { "Enemy", "Enemy" }, { "Enemy", "Interactive" },
+            { "Ignore Raycast", "Player" }, { "Ignore Raycast", "Enemy" }
         };
 
         static int[] collisionMasks;
