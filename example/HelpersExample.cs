@@ -21,6 +21,7 @@ public static class HelpersExample
     public static void Run()
     {
         EngineHost.Reset();
+        Scenes.Layers();
         var utilities = new GameObject("Utilities").AddComponent<Utilities>();
         utilities.Invoke(() => Print("Invoke(0.5 s) runs at", Time.time.ToString("0.00")), 0.5f);
         Frames(0.6f);

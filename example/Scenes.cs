@@ -19,11 +19,21 @@ public partial class Scenes
 
     public static void Register(ExampleRun run)
     {
+        Layers();
         var scenes = new Scenes(run);
         EngineHost.AddScene("Splash", scenes.Splash);
         EngineHost.AddScene("Main Menu", scenes.MainMenu);
         EngineHost.AddScene("level 1", scenes.Level1);
         EngineHost.AddScene("level 2", scenes.Level2);
+    }
+
+    /// <summary>
+    /// The project's layers and the pairs of them that do not collide, as its settings hold them.
+    /// </summary>
+    public static void Layers()
+    {
+        LayerSettings.Set(new[] { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "Player", "Enemy", "Interactive" },
+            ("Player", "Player"), ("Enemy", "Enemy"), ("Enemy", "Interactive"), ("Ignore Raycast", "Player"), ("Ignore Raycast", "Enemy"));
     }
 
     static void Register(Transform services, MonoBehaviour component)
