@@ -49,11 +49,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-
-        public float progress
-        {
-            get { return isDone ? 1 : 0; }
-        }
     }
 
     internal enum CoroutinePhase { Update, EndOfFrame, FixedUpdate }

@@ -305,7 +305,7 @@ namespace UnityEngine
                 if (!b.awoken && b.gameObject.activeInHierarchy) Wake(b);
         }
 
-        internal static Object Clone(Object original, Transform parent, Action<Transform> place = null)
+        internal static Object Clone(Object original, Transform parent)
         {
             var map = new Dictionary<object, object>();
             if (!(original is GameObject) && !(original is Component))
@@ -323,7 +323,6 @@ namespace UnityEngine
             root.name = source.name + "(Clone)";
             root.activeFlag = source.activeFlag;
             if (parent != null) root.transform.SetParent(parent, false);
-            place?.Invoke(root.transform);
             building--;
             if (building == 0)
                 foreach (var t in root.transform.Subtree().Where(t => t.gameObject.activeInHierarchy).ToList())

@@ -116,11 +116,6 @@ namespace UnityEngine
         public Color endColor = Color.white;
         Vector3[] points = new Vector3[0];
 
-        public int positionCount
-        {
-            get { return points.Length; }
-        }
-
         public void SetPositions(Vector3[] positions)
         {
             points = positions.ToArray();

@@ -10,11 +10,6 @@ namespace UnityEngine.EventSystems
         public GameObject firstSelectedGameObject;
         GameObject selected;
 
-        public GameObject currentSelectedGameObject
-        {
-            get { return selected; }
-        }
-
         void Start()
         {
             if (firstSelectedGameObject) SetSelectedGameObject(firstSelectedGameObject);

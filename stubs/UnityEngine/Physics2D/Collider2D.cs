@@ -158,27 +158,22 @@ namespace UnityEngine
             return found;
         }
 
-        internal float Separation(Collider2D other, out Vector2 axis)
+        internal float Separation(Collider2D other)
         {
             float best = float.NegativeInfinity;
-            axis = Vector2.zero;
-            Project(this, other, 1, ref best, ref axis);
-            Project(other, this, -1, ref best, ref axis);
+            Project(this, other, ref best);
+            Project(other, this, ref best);
             return best;
         }
 
-        static void Project(Collider2D from, Collider2D to, float sign, ref float best, ref Vector2 axis)
+        static void Project(Collider2D from, Collider2D to, ref float best)
         {
             for (int i = 0; i < 4; i++)
             {
                 from.Edge(i, out var a, out var n);
                 float lowest = float.PositiveInfinity;
                 foreach (var c in to.corners) lowest = Math.Min(lowest, Vector2.Dot(c - a, n));
-                if (lowest > best)
-                {
-                    best = lowest;
-                    axis = n * sign;
-                }
+                best = Math.Max(best, lowest);
             }
         }
     }

@@ -132,8 +132,6 @@ namespace UnityEngine
                 c.body = c.GetComponentInParent<Rigidbody2D>();
                 live.Add(c);
             }
-            foreach (var b in bodies)
-                if (b.bodyType == RigidbodyType2D.Dynamic && b.gameObject.activeInHierarchy) Resolve(b);
             FindContacts();
             foreach (var contact in gone)
             {
@@ -150,25 +148,6 @@ namespace UnityEngine
             return a.min.x <= b.max.x + margin && b.min.x <= a.max.x + margin && a.min.y <= b.max.y + margin && b.min.y <= a.max.y + margin;
         }
 
-        static void Resolve(Rigidbody2D body)
-        {
-            foreach (var own in live)
-            {
-                if (own.body != body || own.isTrigger) continue;
-                foreach (var other in live)
-                {
-                    if (other.body == body || other.isTrigger || !Near(own, other, 0) || !LayerSettings.Collide(own.gameObject.layer, other.gameObject.layer)) continue;
-                    float depth = own.Separation(other, out var axis);
-                    if (depth >= 0) continue;
-                    body.transform.position += (Vector3)(axis * depth);
-                    float into = Vector2.Dot(body.velocity, axis);
-                    if (into > 0) body.velocity -= axis * into;
-                    foreach (var c in live)
-                        if (c.body == body) c.Refresh();
-                }
-            }
-        }
-
         static void FindContacts()
         {
             stepCount++;
@@ -178,7 +157,7 @@ namespace UnityEngine
                 foreach (var b in live)
                 {
                     if (a == b || a.body == b.body || (b.body != null && b.id < a.id) || !LayerSettings.Collide(a.gameObject.layer, b.gameObject.layer)) continue;
-                    if (!Near(a, b, ContactDistance) || a.Separation(b, out _) > ContactDistance) continue;
+                    if (!Near(a, b, ContactDistance) || a.Separation(b) > ContactDistance) continue;
                     var first = a.id < b.id ? a : b;
                     var second = first == a ? b : a;
                     long key = ((long)first.id << 32) | (uint)second.id;
