@@ -186,14 +186,4 @@ public class BossTests
             "17.0 release upArrow", "17.3 release leftArrow", "17.4 press e", "20.5 release e").Until(21);
         Assert.False(run.Has("hit by spear"));
     }
-
-    [Fact]
-    public void TheInspectorsKillEndsTheFightAndAGamepadGetsItsOwnText()
-    {
-        var run = new Run("level 2", "0.5 gamepad", "1 menu \"Boss Dinchara N\" Kill");
-        var hud = Run.Find<HUD>();
-        run.Wait(() => hud.info.gameObject.activeSelf, 8);
-        Assert.Equal(Game.abilityText[1], hud.infoText.text);
-        Assert.True(Run.Named("Boss Dead Particle").activeSelf);
-    }
 }

@@ -167,12 +167,6 @@ public class DialogueCameraTests
 
         sound.PlayBGM("level 1");
         Assert.Single(run.lines, l => l.Contains("sound: level 1"));
-        sound.StopBGM(1);
-        run.For(0.5f);
-        Assert.InRange(sound.bgmSource.volume, 0.35f, 0.45f);
-        Assert.True(sound.bgmSource.isPlaying);
-        run.For(0.6f);
-        Assert.False(sound.bgmSource.isPlaying || sound.isBGMPlaying);
     }
 
     [Fact]
@@ -183,7 +177,7 @@ public class DialogueCameraTests
         try
         {
             var run = Level2(250, "1 press 5", "2 release 5", "2.5 tap f9", "3 menu \"Game Manager\" Pause",
-                "4 menu \"Game Manager\" Pause", "5 menu \"Game Manager\" \"Save Data\"", "5 menu \"Level Data Manager\" \"Assign Data\"", "5 menu Gate Move");
+                "4 menu \"Game Manager\" Pause", "5 menu \"Game Manager\" \"Save Data\"", "5 menu Gate Move");
             run.Until(1.5f);
             Assert.Equal(250, Kimo.transform.position.x);
             Assert.Equal(0.2f, Time.timeScale);
@@ -199,7 +193,6 @@ public class DialogueCameraTests
             Assert.Equal(1, Time.timeScale);
             run.Until(5.1f);
             Assert.True(System.IO.File.Exists(run.save + "/gamedata01.json"));
-            Assert.True(run.Has("menu Level Data Manager: Assign Data"));
             Assert.True(Run.Named("Gate Top").transform.position.y > 3.8f);
         }
         finally

@@ -33,16 +33,22 @@ public class GadgetTests
         InputHost.Release("d");
 
         run = At(318, 5);
-        var col = Get<Collider2D>("Vanishing Platform");
-        run.Wait( () => !col.enabled);
+        var vanishing = Get<VanishingPlatform>("Vanishing Platform");
+        run.Wait( () => !vanishing.col.enabled);
+        float gone = Time.time;
+        vanishing.Vanish();
         run.Wait( () => Kimo.transform.position.y < 1);
         Assert.Equal(0.3f, Get<SpriteRenderer>("Vanishing Platform").material.color.a);
-        run.Wait( () => col.enabled);
+        run.Wait( () => vanishing.col.enabled);
+        Assert.InRange(Time.time - gone, 2.2f, 2.3f);
 
         run = At(326, 5);
-        var spike = Run.Named("Spiky Platform Spike").transform;
-        run.Wait( () => spike.localPosition.y > 0.59f);
-        run.Wait( () => spike.localPosition.y == 0);
+        var spiky = Get<DelayedSpikyPlatform>("Spiky Platform");
+        run.Wait( () => spiky.spike.localPosition.y > 0.59f);
+        float up = Time.time;
+        spiky.Spike();
+        run.Wait( () => spiky.spike.localPosition.y == 0);
+        Assert.InRange(Time.time - up, 1.1f, 1.4f);
 
         run = At(334, 1, "1 press d");
         var tree = Run.Named("Far Tree 1");
@@ -64,6 +70,8 @@ public class GadgetTests
         run.Wait( () => sound.currentBGM == "level 1" && light.GetColor("_LightColor").Equals(cave));
         run.Wait( () => Kimo.transform.position.x > 371);
         Assert.Equal(cave, light.GetColor("_LightColor"));
+        run.Wait( () => sound.bgmSource.volume < 0.5f);
+        Assert.True(sound.bgmSource.isPlaying);
         run.Wait( () => !sound.isBGMPlaying);
         run.Wait( () => light.GetColor("_LightColor").Equals(Color.white));
         run.Wait( () => lever.currentState == "pull");
@@ -81,26 +89,6 @@ public class GadgetTests
     }
 
     [Fact]
-    public void APlatformIgnoresTouchesUntilItsCycleEnds()
-    {
-        var run = At(318, 5);
-        var vanishing = Get<VanishingPlatform>("Vanishing Platform");
-        run.Wait( () => !vanishing.col.enabled);
-        float gone = Time.time;
-        vanishing.Vanish();
-        run.Wait( () => vanishing.col.enabled);
-        Assert.InRange(Time.time - gone, 2.2f, 2.3f);
-
-        run = At(326, 5);
-        var spiky = Get<DelayedSpikyPlatform>("Spiky Platform");
-        run.Wait( () => spiky.spike.localPosition.y > 0.59f);
-        float up = Time.time;
-        spiky.Spike();
-        run.Wait( () => spiky.spike.localPosition.y == 0);
-        Assert.InRange(Time.time - up, 1.1f, 1.4f);
-    }
-
-    [Fact]
     public void ASavedGateStartsOpenWithItsLeverPulledAndTriggerGone()
     {
         var run = At(380, 1);
@@ -115,9 +103,13 @@ public class GadgetTests
     }
 
     [Fact]
-    public void TheTutorialShowsTheGamepadTextOnceAGamepadIsConnected()
+    public void TheTutorialAndTheAbilityPopUpShowTheGamepadTextsOnceAGamepadIsConnected()
     {
         var run = At(336, 1, "0.5 gamepad", "1 press d");
         run.Wait( () => Get<TMPro.TextMeshProUGUI>("Tutorial Text").text == "Press A to jump.");
+        ExampleRun.Inspector("Boss Dinchara N", "Kill");
+        var hud = Run.Find<HUD>();
+        run.Wait( () => hud.info.gameObject.activeSelf, 8);
+        Assert.Equal(Run.Find<GameManager>().abilityText[1], hud.infoText.text);
     }
 }

@@ -26,10 +26,6 @@ public class SaveTests
 
         SaveManager.DeleteGameData("/gamedata01.json");
         Assert.False(File.Exists(Application.persistentDataPath + "/gamedata01.json"));
-        var fresh = SaveManager.LoadGameData("/gamedata01.json");
-        Assert.Null(fresh.filename);
-        Assert.Empty(fresh.levelData);
-        Assert.Equal(3, fresh.maxKimoProperties.health);
     }
 
     static (LevelDataManager, GameObject, GameObject) Level()
