@@ -241,7 +241,12 @@ public class EnemyLauncher : Enemy
 
     void Possessed_Exit()
     {
-        if (eatKimo) kimoT.GetComponent<KimoController>().Freeze(false);
+        if (eatKimo)
+        {
+            KimoController kimo = kimoT.GetComponent<KimoController>();
+            kimo.ResetInput();
+            kimo.Freeze(false);
+        }
         eatKimo = false;
     }
 

@@ -134,9 +134,12 @@ public class WispyEnemyTests
         InputHost.Press("a");
         run.Wait(() => Kimo.currentState == KimoController.KimoState.None);
         InputHost.Release("a");
+        Hold(run, "j", 0.1f);
         int before = run.lines.Count;
         Hold(run, "e", 0.1f);
+        run.For(0.5f);
         Assert.EndsWith("Kimo: Normal", run.lines.Skip(before).First(l => l.Contains("Kimo: ")));
+        Assert.DoesNotContain(run.lines.Skip(before), l => l.Contains("kimo_attack"));
     }
 
     [Fact]
