@@ -74,7 +74,7 @@ public class GadgetTests
         Assert.True(sound.bgmSource.isPlaying);
         run.Wait( () => !sound.isBGMPlaying);
         run.Wait( () => light.GetColor("_LightColor").Equals(Color.white));
-        run.Wait( () => lever.currentState == "pull");
+        run.Wait( () => lever.GetCurrentAnimatorStateInfo(0).IsName("pull"));
         Assert.Equal(0, fader.color.a);
         run.Wait( () => fader.color.a > 0.9f);
         Assert.True(At("Gate Top", 3.75f));

@@ -151,7 +151,7 @@ public class WispyEnemyTests
         Assert.Equal(1.5f, gate.position.y);
         InputHost.Press("e");
         run.Wait(() => gateSwitch.timer > 0.5f);
-        Assert.Equal("hover", gateSwitch.switchAnimator.currentState);
+        Assert.True(gateSwitch.switchAnimator.GetCurrentAnimatorStateInfo(0).IsName("hover"));
         InputHost.Release("e");
         run.For(0.5f);
         Assert.InRange(gateSwitch.timer, 0.5f, 0.6f);
@@ -184,7 +184,7 @@ public class WispyEnemyTests
         var slider = Run.Find<SwitchSlider>();
         var lift = Run.Find<ControlledAnimation>();
         InputHost.Press("e");
-        run.Wait(() => slider.switchAnimator.currentState == "active");
+        run.Wait(() => slider.switchAnimator.GetCurrentAnimatorStateInfo(0).IsName("active"));
         Hold(run, "rightArrow", 0.5f);
         Assert.InRange(slider.lerp, 0.45f, 0.55f);
         Hold(run, "leftArrow", 0.2f);

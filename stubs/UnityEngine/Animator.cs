@@ -23,11 +23,6 @@ namespace UnityEngine
         float stateStart;
         float startOffset;
 
-        public string currentState
-        {
-            get { return state; }
-        }
-
         public void Play(string stateName, int layer = -1, float normalizedTime = 0)
         {
             state = stateName;
