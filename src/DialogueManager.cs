@@ -191,6 +191,7 @@ public class DialogueManager : MonoBehaviour
                 progress+= Time.deltaTime * rate;
                 yield return null;
             }
+            UpdateFade(1, percharRate);
 
             if(speech.onEndSpeech != "") ExecuteEvent(speech.onEndSpeech);
 

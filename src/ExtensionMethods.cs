@@ -111,6 +111,7 @@ public static class ExtensionMethods
 			SetTintValue(sr, val);
 			yield return null;
 		}
+		SetTintValue(sr, val);
 	}
 	static void SetTintValue(SpriteRenderer[] sr, float value)
 	{

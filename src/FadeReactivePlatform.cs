@@ -88,7 +88,9 @@ public class FadeReactivePlatform : MonoBehaviour, IOnWispyInteract, ICollideWit
 
         // Parenting makes the player ride the platform as it sinks.
         kimo.SetParent(transform);
-        // Sinks 0.2 units relative to its current y; exit raises it by the same amount.
+        // Sinks 0.2 units relative to its current y; exit raises it by the same amount. A tween
+        // still running is completed first, so quick touches do not shift the platform.
+        transform.DOComplete();
         transform.DOMoveY(transform.position.y - 0.2f, 0.15f).SetEase(Ease.OutCubic);
     }
 
@@ -102,6 +104,7 @@ public class FadeReactivePlatform : MonoBehaviour, IOnWispyInteract, ICollideWit
         if (!moveDownWhenTouch) return;
 
         kimo.SetParent(null);
+        transform.DOComplete();
         transform.DOMoveY(transform.position.y + 0.2f, 0.15f).SetEase(Ease.InCubic);
     }
 }

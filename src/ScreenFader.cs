@@ -24,6 +24,7 @@ public class ScreenFader : MonoBehaviour
 			screen.color = new Color(color, color, color, alpha);
 			yield return null;
 		}
+		screen.color = new Color(color, color, color, alpha);
 		// The object is recycled after the fade unless destroyOnFinished is cleared.
 		if (destroyOnFinished)
 		{
@@ -43,6 +44,7 @@ public class ScreenFader : MonoBehaviour
 			screen.color = new Color(color, color, color, alpha);
 			yield return null;
 		}
+		screen.color = new Color(color, color, color, alpha);
 		if (destroyOnFinished)
 		{
 			gameObject.Recycle();

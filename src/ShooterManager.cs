@@ -11,7 +11,7 @@ public class ShooterManager : MonoBehaviour
 
     private void Awake()
     {
-        player = ServiceLocator.Resolve<KimoController>().transform;
+        player = ServiceLocator.Resolve<KimoController>()?.transform;
     }
 
     public void Shoot(ShootingParam param)

@@ -79,6 +79,7 @@ public class SoundManager : MonoBehaviour {
 	public void PlayBGM(string name, bool loop = true) {
 		// Requesting the track already playing does nothing and does not restart it.
 		if (name.Equals(currentBGM)) { return; }
+		if (transition != null) { StopCoroutine(transition); }
 
 		isBGMPlaying = true;
 		currentBGM = name;

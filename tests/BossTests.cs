@@ -180,6 +180,24 @@ public class BossTests
     }
 
     [Fact]
+    public void QuickHopsOnAMushroomLeaveItWhereItStood()
+    {
+        var run = new Run("level 2");
+        run.Wait(() => Game.currentState == GameManager.GameState.GameLoop);
+        var mushroom = Run.Named("Arena Mushroom 1").transform;
+        for (int hop = 0; hop < 3; hop++)
+        {
+            Kimo.SetPosition((Vector2)mushroom.position + Vector2.up * 2);
+            run.Wait(() => Kimo.transform.parent == mushroom);
+            InputHost.Press("space");
+            run.Wait(() => Kimo.transform.parent == null);
+            InputHost.Release("space");
+        }
+        run.For(0.2f);
+        Assert.Equal(111, mushroom.position.y, 3);
+    }
+
+    [Fact]
     public void TheSpearSwitchesWaitOutOfWispysReachUntilTheBossFaints()
     {
         var run = new Run("level 2", "1 press d", "5.8 release d", "7 press a", "16.2 release a", "16.3 press leftArrow", "16.3 press upArrow",

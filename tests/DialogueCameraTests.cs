@@ -55,6 +55,7 @@ public class DialogueCameraTests
         Assert.False(talk.decisions.activeSelf);
         run.For(1);
         Assert.True(talk.decisions.activeSelf);
+        Assert.All(talk.speechText.textInfo.meshInfo[0].colors32, c => Assert.Equal(255, c.a));
         Assert.Equal(new[] { "Show me the way", "Show me the sky" }, talk.decisions.GetComponentsInChildren<DecisionButton>().Select(b => b.text.text));
         Tap(run, "downArrow");
         Tap(run, "enter");
@@ -167,6 +168,11 @@ public class DialogueCameraTests
 
         sound.PlayBGM("level 1");
         Assert.Single(run.lines, l => l.Contains("sound: level 1"));
+
+        run = Level2(369, "1 press d", "1.7 release d", "1.8 tap escape", "3 tap downArrow", "3.5 tap enter").Until(6);
+        sound = Run.Find<SoundManager>();
+        Assert.Equal("Main Menu", EngineHost.activeScene);
+        Assert.True(sound.currentBGM == "main menu" && sound.bgmSource.isPlaying);
     }
 
     [Fact]

@@ -78,7 +78,7 @@ public class GadgetTests
         Assert.Equal(0, fader.color.a);
         run.Wait( () => fader.color.a > 0.9f);
         Assert.True(At("Gate Top", 3.75f));
-        run.Wait( () => At("Gate Top", 7.5f) && At("Gate Bottom", -1.5f) && fader.color.a < 0.01f, 3);
+        run.Wait( () => At("Gate Top", 7.5f) && At("Gate Bottom", -1.5f) && fader.color.a == 0, 3);
         run.Wait( () => instruction.anchoredPosition.y < 260);
         Assert.False(run.Has("earthquake"));
         run.Wait( () => instruction.anchoredPosition.y > 440);

@@ -21,11 +21,13 @@ public class HelpersTests
         Assert.Equal("0", Result("TweenAlphaImage"));
         Assert.Equal(new[] { "True", "False" }, new[] { Result("red IsEqualTo (1, 0, 0, 1)"), Result("red IsEqualTo (1, 0, 0, 0.99)") });
         Assert.InRange(float.Parse(Result("FlashSprite")), 0.75f, 0.8f);
+        Assert.Equal(0, Run.Named("Wing 0").GetComponent<SpriteRenderer>().material.GetFloat("_FlashAmount"));
         Assert.Equal("0.50, 0.50", Result("FadeOutRecursively"));
         Assert.Equal(new[] { "True, False", "True", "False" }, new[] { Result("IsPlayingAnimation"), Result("AnimationIsNotFinished at 0.5"), Result("AnimationIsNotFinished at 1.1") });
         Assert.Equal("(1.00, -1.00)", Result("ToOneVector"));
         Assert.Equal("(0.00, -1.00)", Result("NormalVector"));
         Assert.Equal("(0.00, 0.00) (0.40, 0.64) (0.80, 0.96) (1.20, 0.96) (1.60, 0.64) (2.00, 0.00)", Result("MakeSmoothCurve"));
+        Assert.Empty(Utilities.MakeSmoothCurve(new Vector3[0], 2));
         Assert.Equal("(1.00, 0.00, 0.00) (2.00, 0.00, 0.00)", Result("ProjectPointOnLineSegment"));
         Assert.Equal("10", Result("LayerMaskToLayer"));
         Assert.InRange(int.Parse(Result("WeightedRandomizer")), 690, 810);
