@@ -161,11 +161,11 @@ public class DialogueManager : MonoBehaviour
         // Hidden until UpdateFade writes per-character alpha for the new text.
         speechText.alpha = 0;
         for(int i = 0; i < dialogue.speeches.Count; i++) {
-            speechText.ForceMeshUpdate();
             Speech speech = dialogue.speeches[i];
             if(speech.onStartSpeech != "") ExecuteEvent(speech.onStartSpeech);
             nameText.text = speech.actor.actorName;
             speechText.text = speech.text;
+            speechText.ForceMeshUpdate();
 
             int length = speech.text.Length;
             float progress = 0f;

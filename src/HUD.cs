@@ -98,6 +98,7 @@ public class HUD : MonoBehaviour
             }
             else
             {
+                check.DOComplete();
                 if (check.gameObject.activeSelf == false)
                 {
                     check.gameObject.SetActive(true);

@@ -111,7 +111,7 @@ public class PhysicsBase : MonoBehaviour
             else
             {
                 //Find raycast with the most distance
-                if (rayBot[i].point.y > rayBot[i - 1].point.y)
+                if (rayBot[i].point.y > highestRayBot.point.y)
                 {
                     highestRayBot = rayBot[i];
                 }

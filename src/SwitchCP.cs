@@ -9,7 +9,8 @@ public class SwitchCP : Switch
     {
         base.OnUnlocked();
 
-        // Cleared after the base sets it, so the switch can be unlocked again.
+        // Cleared after the base sets them, so the switch can be unlocked again by a full hold.
         unlocked = false;
+        timer = 0f;
     }
 }

@@ -159,9 +159,7 @@ public class WispyController : MonoBehaviour
         // following without a null exception.
         if (kimoT == false) return;
 
-        // idleTarget is an offset from Kimo, yet it is compared against the absolute position, so
-        // in practice the 0.1 threshold is almost never met and the lerp keeps running.
-        if (Vector2.Distance(idleTarget, transform.position) > 0.1f)
+        if (Vector2.Distance((Vector2)kimoT.position + idleTarget, transform.position) > 0.1f)
             transform.position = Vector2.Lerp(transform.position, (Vector2)kimoT.position + idleTarget, Time.deltaTime * 2f);
         idleTimeout -= Time.deltaTime;
         if (idleTimeout <= 0f)
