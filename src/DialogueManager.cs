@@ -212,9 +212,9 @@ public class DialogueManager : MonoBehaviour
     }
 
     void UpdateFade(float progress, float percharRate) {
-        int totalA = speechText.textInfo.characterCount;
+        int characterCount = speechText.textInfo.characterCount;
 
-        for(int i = 0; i < totalA; i++) {
+        for(int i = 0; i < characterCount; i++) {
             TMP_CharacterInfo charInfo = speechText.textInfo.characterInfo[i];
             
             if (!charInfo.isVisible)
@@ -243,13 +243,13 @@ public class DialogueManager : MonoBehaviour
     }
 
     void UpdateMove(float progress, float percharRate) {
-        int totalA = speechText.textInfo.characterCount;
+        int characterCount = speechText.textInfo.characterCount;
 
         // Scales each glyph from the copied original vertices, so repeated calls do not compound
         // the scale.
         TMP_MeshInfo[] vDatas = speechText.textInfo.CopyMeshInfoVertexData();
 
-        for(int i = 0; i < totalA; i++) {
+        for(int i = 0; i < characterCount; i++) {
             TMP_CharacterInfo charInfo = speechText.textInfo.characterInfo[i];
             
             int meshIndex = charInfo.materialReferenceIndex;

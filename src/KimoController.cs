@@ -516,18 +516,18 @@ public class KimoController : MonoBehaviour, IBulletHittable {
 
         float angle = Vector2.Angle(new Vector3(Mathf.Abs(dir.x), Mathf.Abs(dir.y), 0), Vector2.right);
 
-        float sliceRotZ = dir.x < 0 ? 180 : 0;
-        float sliceRotY = dir.y < 0 ? angle - 90 : angle;
+        float sliceRotY = dir.x < 0 ? 180 : 0;
+        float sliceRotZ = dir.y < 0 ? angle - 90 : angle;
         if (dir.x == 0) {
             if (dir.y < 0 && dir.x == 0) {
-                sliceRotZ = status.facingRight ? 0 : 180;
-                sliceRotY = -90;
+                sliceRotY = status.facingRight ? 0 : 180;
+                sliceRotZ = -90;
             } else {
-                sliceRotZ = status.facingRight ? 0 : 180;
-                sliceRotY = 90;
+                sliceRotY = status.facingRight ? 0 : 180;
+                sliceRotZ = 90;
             }
         }
-        visual.PlaySlash(new Vector3(0, sliceRotZ, sliceRotY));
+        visual.PlaySlash(new Vector3(0, sliceRotY, sliceRotZ));
 
 
 
@@ -565,10 +565,10 @@ public class KimoController : MonoBehaviour, IBulletHittable {
                     spawner.Spawn("hit_light", hit.point);
                     GameObject slash = spawner.Spawn("slash", hit.point);
 
-                    Vector3 dit = hit.point - (Vector2)transform.position;
-                    dit.Normalize();
+                    Vector3 hitDir = hit.point - (Vector2)transform.position;
+                    hitDir.Normalize();
 
-                    float rotZ = Mathf.Atan2(dit.y, dit.x) * Mathf.Rad2Deg;
+                    float rotZ = Mathf.Atan2(hitDir.y, hitDir.x) * Mathf.Rad2Deg;
                     slash.transform.rotation = Quaternion.Euler(0f, 0f, rotZ - Random.Range(80, 110));
 
 
@@ -596,19 +596,19 @@ public class KimoController : MonoBehaviour, IBulletHittable {
         if (points.Count <= 0) return;
         const float GRAPPLE_RAY_DISTANCE = 7;
 
-        Vector2 state = Vector2.zero;
+        Vector2 aimDirection = Vector2.zero;
 
         if (input.axis.sqrMagnitude > 0.5f) {
-            state = new Vector2(input.axis.x, input.axis.y).normalized;
+            aimDirection = new Vector2(input.axis.x, input.axis.y).normalized;
         } else {
-            state.x = status.facingRight ? 1 : -1;
+            aimDirection.x = status.facingRight ? 1 : -1;
         }
 
         // The aim segment runs from 3.5 to 10.5 units along the stick direction, or along the
         // facing when the stick is near rest. The closest point to that segment becomes the active
         // grapple target.
-        Vector2 point1 = (Vector2)transform.position + state * GRAPPLE_RAY_DISTANCE * 0.5f;
-        Vector2 point2 = (Vector2)transform.position + state * GRAPPLE_RAY_DISTANCE * 1.5f;
+        Vector2 point1 = (Vector2)transform.position + aimDirection * GRAPPLE_RAY_DISTANCE * 0.5f;
+        Vector2 point2 = (Vector2)transform.position + aimDirection * GRAPPLE_RAY_DISTANCE * 1.5f;
 
         Debug.DrawLine(point1, point2, Color.cyan);
 

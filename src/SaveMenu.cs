@@ -72,13 +72,13 @@ public class SaveMenu : MonoBehaviour
             bool isSaveExist = SaveManager.IsSaveFileExist(current_filename);
 
             //assign script
-            var px = sv.GetComponent<SavePanel>();
+            var panel = sv.GetComponent<SavePanel>();
             // The filename must be set before Init, because Init loads the file when the slot is
             // used.
-            px.filename = current_filename;
-            px.used = isSaveExist;
-            px.Init(this, i, isSaveExist);
-            savePanels[i] = px;
+            panel.filename = current_filename;
+            panel.used = isSaveExist;
+            panel.Init(this, i, isSaveExist);
+            savePanels[i] = panel;
         }
     }
     public void UpdatePanel()
@@ -87,10 +87,10 @@ public class SaveMenu : MonoBehaviour
         {
             string current_filename = $"/gamedata0{i + 1}.json";
             bool isSaveExist = SaveManager.IsSaveFileExist(current_filename);
-            var px = panels[i].GetComponent<SavePanel>();
-            px.used = isSaveExist;
-            px.Init(this, i, isSaveExist);
-            px.filename = current_filename;
+            var panel = panels[i].GetComponent<SavePanel>();
+            panel.used = isSaveExist;
+            panel.Init(this, i, isSaveExist);
+            panel.filename = current_filename;
         }
     }
     void UpdateInstruction()

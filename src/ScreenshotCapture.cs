@@ -8,9 +8,9 @@ public class ScreenshotCapture : MonoBehaviour {
     void Update() {
         if (Input.GetKeyDown(KeyCode.F9)) {
             // F9 saves a PNG named by seconds since level load.
-            string ha = Time.timeSinceLevelLoad.ToString() + ".png";
-            ScreenCapture.CaptureScreenshot(ha);
-            print(ha);
+            string fileName = Time.timeSinceLevelLoad.ToString() + ".png";
+            ScreenCapture.CaptureScreenshot(fileName);
+            print(fileName);
         }
     }
 }

@@ -20,8 +20,8 @@ public class SpriteAutoOrder : MonoBehaviour {
 
         // Z is rounded to one decimal, then scaled by -10: z = 1.26 gives 1.3 and sortingOrder
         // -13, so larger z draws behind.
-        double add = System.Math.Round(transform.position.z * 10, System.MidpointRounding.AwayFromZero) / 10;
-        double newVal = -(int)(add * 10);
+        double roundedZ = System.Math.Round(transform.position.z * 10, System.MidpointRounding.AwayFromZero) / 10;
+        double newVal = -(int)(roundedZ * 10);
         sr.sortingOrder = (int)newVal;
     }
 }
