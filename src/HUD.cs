@@ -117,7 +117,7 @@ public class HUD : MonoBehaviour
     public void UpdateEnergy(int energy)
     {
         // maxEnergy must be set through InitEnergy first; with 0 the fill becomes NaN or infinity.
-        energyBar.fillAmount = (float)energy / (float)maxEnergy;
+        energyBar.fillAmount = (float)energy / maxEnergy;
     }
 
     public void ShowHealth(bool show)
@@ -192,9 +192,7 @@ public class HUD : MonoBehaviour
 
         if (paused)
         {
-            Color color = pauseBG.color;
-            color = Color.clear;
-            pauseBG.color = color;
+            pauseBG.color = Color.clear;
 
             buttonBase.SetActive(false);
             buttonBase.transform.localScale = Vector3.one * 0.7f;

@@ -548,7 +548,7 @@ public class KimoController : MonoBehaviour, IBulletHittable {
             hit = Physics2D.CircleCast(transform.position + dir,
                                             attackCollisionRadius,
                                             Vector3.one,
-                                            0.1f, (int)attackLayer);
+                                            0.1f, attackLayer);
 
             if (hit) {
 

@@ -112,8 +112,7 @@ public class MainMenu : MonoBehaviour
     }
     void Version()
     {
-        string temp = "v " + Application.version + "\nstudio.example\ndiscord.gg / EXAMPLE";
-        verstionText.text = temp;
+        verstionText.text = "v " + Application.version + "\nstudio.example\ndiscord.gg / EXAMPLE";
     }
     public void GiveFeedback()
     {

@@ -28,10 +28,9 @@ public class SaveMenu : MonoBehaviour
     }
     void IncreseDelete(InputAction.CallbackContext context)
     {
-        var state = context.ReadValue<float>();
         // The input is read as analogue. Above 0.5 counts as held. Releasing resets the progress
         // and the bar.
-        deleteButton = state > 0.5f;
+        deleteButton = context.ReadValue<float>() > 0.5f;
         if (!deleteButton)
         {
             deleteProgress = 0;

@@ -21,7 +21,6 @@ public class SpriteAutoOrder : MonoBehaviour {
         // Z is rounded to one decimal, then scaled by -10: z = 1.26 gives 1.3 and sortingOrder
         // -13, so larger z draws behind.
         double roundedZ = System.Math.Round(transform.position.z * 10, System.MidpointRounding.AwayFromZero) / 10;
-        double newVal = -(int)(roundedZ * 10);
-        sr.sortingOrder = (int)newVal;
+        sr.sortingOrder = -(int)(roundedZ * 10);
     }
 }

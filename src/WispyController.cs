@@ -271,8 +271,7 @@ public class WispyController : MonoBehaviour
             {
                 // The nearest hit wins. Every cast that finds something resets the lerp start, so
                 // movement toward a target restarts from the current position.
-                Transform _target = hitSearch.OrderBy(h => Vector3.Distance(transform.position, h.transform.position)).FirstOrDefault().collider.transform;
-                target = _target;
+                target = hitSearch.OrderBy(h => Vector3.Distance(transform.position, h.transform.position)).FirstOrDefault().collider.transform;
                 ResetSearchParameters(target);
             }
             else
@@ -621,7 +620,7 @@ public class WispyController : MonoBehaviour
     public Vector2 GetBulletPosition()
     {
         // Requires a live currentBullet; a null reference throws here.
-        currentBulletPos = (Vector2)currentBullet.position;
+        currentBulletPos = currentBullet.position;
         return currentBulletPos;
     }
 
