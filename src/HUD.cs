@@ -251,9 +251,9 @@ public class HUD : MonoBehaviour
 
         transitionI.gameObject.SetActive(true);
 
-        transitionI.DOFade(0, 0.5f);
+        transitionI.DOFade(0, TRANSITION_DURATION_SHORT);
 
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(TRANSITION_DURATION_SHORT);
 
         transitionI.gameObject.SetActive(false);
     }
@@ -266,11 +266,11 @@ public class HUD : MonoBehaviour
 
         transitionI.gameObject.SetActive(true);
 
-        transitionI.DOFade(1, 0.5f);
+        transitionI.DOFade(1, TRANSITION_DURATION_SHORT);
 
         // The screen is left opaque with the image active, so a later fade-in is needed to reveal
         // the scene again.
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(TRANSITION_DURATION_SHORT);
     }
 
     public void SimpleSceneLoading(string sceneName)
@@ -280,10 +280,10 @@ public class HUD : MonoBehaviour
 
     IEnumerator DoSimpleSceneLoading(string sceneName)
     {
-        Screen_FadeOut(0.5f);
+        Screen_FadeOut(TRANSITION_DURATION_SHORT);
 
         // Waits for the 0.5 s fade to reach full black before the scene load starts.
-        yield return new WaitForSeconds(0.5f);
+        yield return new WaitForSeconds(TRANSITION_DURATION_SHORT);
 
         AsyncOperation ao = SceneManager.LoadSceneAsync(sceneName);
         while(!ao.isDone)
