@@ -59,7 +59,7 @@ public partial class Scenes
             m.startPos = Make.Obj("Switch Gate Closed", root, 118, 1.5f).transform;
             m.duration = 1;
         });
-        var simple = Switch<SwitchSimple>(root, "Gate Switch", 114, s =>
+        var gateSwitch = Switch<SwitchSimple>(root, "Gate Switch", 114, s =>
         {
             s.timeToUnlock = 2;
             s.switchAnimator = s.gameObject.Add<Animator>();
@@ -68,7 +68,7 @@ public partial class Scenes
             s.finishedAnimationLength = 0.5f;
             s.unlockedEvents.AddPersistentListener(gate, "Move");
         });
-        simple.unlockedEvents.AddPersistentListener(Saved(level, "gate switch", simple.gameObject, gate.gameObject).GetComponent<ProgressSaver>(), "ChangeBoolData", true);
+        gateSwitch.unlockedEvents.AddPersistentListener(Saved(level, "gate switch", gateSwitch.gameObject, gate.gameObject).GetComponent<ProgressSaver>(), "ChangeBoolData", true);
 
         var checkpoint = Checkpoint(level, "Switch Checkpoint", 130, 0);
         Switch<SwitchCP>(root, "Checkpoint Switch", 126, s =>

@@ -295,7 +295,7 @@ public partial class Scenes
         var visual = Make.Obj(name + " Visual", go.transform);
         visual.Add<SpriteRenderer>();
         var possessed = new[] { Make.Obj(name + " Interact Visual", go.transform).Inactive(), Make.Obj(name + " Possessed Visual", go.transform).Inactive() };
-        var walker = go.Add<EnemyWalker>(w =>
+        return go.Add<EnemyWalker>(w =>
         {
             w.props = new EnemyProps { maxHealth = 3, respawnTime = 3 };
             w.status = new EnemyStatus { vulnerable = true };
@@ -315,7 +315,6 @@ public partial class Scenes
             w.hitAnimName = "hit";
             w.deadAnimName = "dead";
         });
-        return walker;
     }
 
     /// <summary>

@@ -97,8 +97,8 @@ public class GadgetTests
         var trigger = Run.Named("Gate Trigger");
         run.Until(0.1f);
         Assert.True(At("Gate Top", 7.5f) && At("Gate Bottom", -1.5f));
-        var lever = Get<Animator>("Gate Lever").GetCurrentAnimatorStateInfo(0);
-        Assert.True(lever.IsName("pull") && lever.normalizedTime >= 1);
+        var leverState = Get<Animator>("Gate Lever").GetCurrentAnimatorStateInfo(0);
+        Assert.True(leverState.IsName("pull") && leverState.normalizedTime >= 1);
         Assert.True(trigger == null);
     }
 

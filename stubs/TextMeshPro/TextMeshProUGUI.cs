@@ -61,10 +61,10 @@ namespace TMPro
             get
             {
                 var chars = textInfo.characterInfo;
-                var shown = new StringBuilder();
+                var drawn = new StringBuilder();
                 for (int i = 0; i < chars.Length; i++)
-                    if (!chars[i].isVisible || drawnAlpha[i] > 0) shown.Append(chars[i].character);
-                return shown.ToString().Trim();
+                    if (!chars[i].isVisible || drawnAlpha[i] > 0) drawn.Append(chars[i].character);
+                return drawn.ToString().Trim();
             }
         }
 

@@ -202,8 +202,8 @@ namespace UnityEngine
             internal void Send(int phase)
             {
                 var message = messages[trigger ? 0 : 1, phase];
-                Notify(a, bodyA, message, trigger ? (object)b : forA);
-                Notify(b, bodyB, message, trigger ? (object)a : forB);
+                Notify(a, bodyA, message, trigger ? b : forA);
+                Notify(b, bodyB, message, trigger ? a : forB);
             }
 
             static void Notify(Collider2D self, Rigidbody2D body, string message, object argument)
