@@ -181,9 +181,8 @@ public class DialogueManager : MonoBehaviour
                 UpdateFade(progress, percharRate);
 
                 if(confirm) {
-                    // Confirm during typing shows every character at once and clears the flag so
-                    // it does not also advance the speech.
-                    UpdateFade(1, percharRate);
+                    // Confirm during typing leaves the loop, so the write after it shows every
+                    // character at once, and clears the flag so it does not also advance the speech.
                     confirm = false;
                     break;
                 }
